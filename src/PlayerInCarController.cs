@@ -208,7 +208,10 @@ public class PlayerInCarController : PlayerVehicleController
         if (Input.GetKey(KeyCode.UpArrow))		
             UserInput.throttle = true;
         else if (Input.GetKey(KeyCode.DownArrow))
+        {
             UserInput.brake = true;
+            UserInput.throttle = false;
+        }
         else
         {
             UserInput.throttle = false;

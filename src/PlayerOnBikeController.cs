@@ -200,7 +200,10 @@ public class PlayerOnBikeController : PlayerVehicleController, PlayerVehicle
     if (Input.GetKey(KeyCode.UpArrow))      
         UserInput.throttle = true;
     else if (Input.GetKey(KeyCode.DownArrow))
+    {
         UserInput.brake = true;
+        UserInput.throttle = false;
+    }
     else
     {
         UserInput.throttle = false;
@@ -213,6 +216,7 @@ public class PlayerOnBikeController : PlayerVehicleController, PlayerVehicle
     } else if (Input.GetKey(KeyCode.LeftArrow))
     {
         UserInput.left = true;
+        UserInput.right = false;
     } else {
         UserInput.left = false;
         UserInput.right = false;
@@ -270,14 +274,14 @@ public class PlayerOnBikeController : PlayerVehicleController, PlayerVehicle
     Quaternion q;
     Quaternion q1;
 
-    // The edge checks use this negated bank, so the bike straightens at the opposite edge from the
-    // direction it leans.
-    if (transform.position.x == -roadXLimit && zRotation < 0)
+    // The bank is negated, so its signs are the cars' flipped: the bike straightens at the edge it
+    // is steered into.
+    if (transform.position.x == -roadXLimit && zRotation > 0)
     {
         q = Quaternion.Euler (new Vector3 (0, 0, 0));
         q1 = Quaternion.Euler (new Vector3 (0, 0, 0));
     }
-    else if (transform.position.x == roadXLimit && zRotation > 0)
+    else if (transform.position.x == roadXLimit && zRotation < 0)
     {
         q = Quaternion.Euler (new Vector3 (0, 0, 0));
         q1 = Quaternion.Euler (new Vector3 (0, 0, 0));
