@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public interface PlayerVehicle
+{
+    float CurrentSpeed();
+    Transform COM();
+}
