@@ -14,7 +14,7 @@ public static class Program
     public static int Main(string[] args)
     {
         if (args.Length > 0 && !int.TryParse(args[0], out Scenes.vehicleIndex) || Scenes.vehicleIndex < 0 || Scenes.vehicleIndex > 2
-            || args.Length > 1 && !Enum.TryParse(args[1], out Scenes.steeringMode))
+            || args.Length > 1 && !Enum.TryParse(args[1], out Scenes.steeringMode) || !Enum.IsDefined(Scenes.steeringMode))
         {
             Console.WriteLine("usage: dotnet run --project example -- [0|1|2] [KEYBOARD|ACCELEROMETER|ON_SCREEN_CTRLS]");
             return 1;

@@ -101,12 +101,13 @@ public class GameTests
         Assert.Contains("native call: OnGameEnter", log.ToString());
 
         game = Load();
+        log.GetStringBuilder().Clear();
         game.test = false;
         GameController.CRASH_COUNT = 1;
         Frames(1);
         Assert.False(game.gameLoading.activeSelf);
         Assert.True(game.gameStartPanel.activeSelf);
-        Assert.DoesNotContain("native call", log.ToString().Split("OnGameEntercallback").Last());
+        Assert.DoesNotContain("native call", log.ToString());
     }
 
     [Fact]

@@ -54,6 +54,8 @@ namespace UnityEngine
                 if (!(pair.Key is Component from) || from is Transform) continue;
                 for (var type = from.GetType(); type != typeof(Component); type = type.BaseType)
                 {
+                    // The engine's own bookkeeping (Awake, Start, coroutines) starts anew.
+                    if (type == typeof(MonoBehaviour)) continue;
                     foreach (var field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                     {
                         var value = field.GetValue(from);
