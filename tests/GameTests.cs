@@ -117,6 +117,7 @@ public class GameTests
         var car = (PlayerCarController)game.playerVehicleController;
         Hold(900, KeyCode.UpArrow);
         Assert.Equal(car.maxSpeed, car.currentSpeed);
+        Assert.Equal(Part(car, "camera_track").position.z - 3.5f, game.cameraController.transform.position.z, 2);
         Assert.Equal("32", game.speedometer.lblSpeed.text);
         Assert.Equal(1 + (32 - 28) / 12f, game.audioController.engine.pitch, 3);
         Assert.True(car.currentDistance > 10);

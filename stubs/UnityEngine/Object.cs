@@ -163,7 +163,7 @@ namespace UnityEngine
         }
     }
 
-    public enum Space { World, Self }
+    public enum Space { World }
 
     // Position and rotation in world space over local ones; no scale.
     public class Transform : Component
@@ -215,7 +215,7 @@ namespace UnityEngine
 
         public void Rotate(float x, float y, float z, Space relativeTo)
         {
-            rotation = relativeTo == Space.World ? Quaternion.Euler(x, y, z) * rotation : rotation * Quaternion.Euler(x, y, z);
+            rotation = Quaternion.Euler(x, y, z) * rotation;
         }
     }
 }
