@@ -30,16 +30,18 @@ namespace UnityEngine
 
         static bool Live(MonoBehaviour mb) { return !mb.destroyed && mb.gameObject.InScene && mb.gameObject.activeInHierarchy; }
 
-        // Awake for every behaviour of the tree that is in the scene and active; a scene that is
+        // Awake for every behaviour in the scene and active that has not had it; a scene that is
         // being built wakes once all its objects exist.
-        internal static void Wake(GameObject root)
+        internal static void Wake()
         {
             if (building) return;
-            foreach (var mb in Behaviours().Where(m => !m.awoken && Live(m) && m.transform.root == root.transform.root))
-            {
-                mb.awoken = true;
-                Call(mb, "Awake");
-            }
+            foreach (var mb in Behaviours().Where(m => !m.awoken && Live(m))) Awake(mb);
+        }
+
+        static void Awake(MonoBehaviour mb)
+        {
+            mb.awoken = true;
+            Call(mb, "Awake");
         }
 
         static List<MonoBehaviour> Behaviours() { return GameObject.all.SelectMany(g => g.components).OfType<MonoBehaviour>().ToList(); }
@@ -55,7 +57,7 @@ namespace UnityEngine
             {
                 foreach (var mb in fresh.Where(m => !m.started && Live(m) && m.enabled))
                 {
-                    if (!mb.awoken) { mb.awoken = true; Call(mb, "Awake"); }
+                    if (!mb.awoken) Awake(mb);
                     mb.started = true;
                     Call(mb, "Start");
                 }
@@ -146,7 +148,7 @@ namespace UnityEngine.SceneManagement
             Engine.building = true;
             try { build(); }
             finally { Engine.building = false; }
-            foreach (var go in GameObject.all.Where(g => g.transform.parent == null).ToList()) Engine.Wake(go);
+            Engine.Wake();
         }
     }
 }

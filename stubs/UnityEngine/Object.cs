@@ -63,7 +63,7 @@ namespace UnityEngine
                     }
                 }
             }
-            Engine.Wake(copy);
+            Engine.Wake();
             return (T)map[original];
         }
 
@@ -115,7 +115,7 @@ namespace UnityEngine
         public T AddComponent<T>() where T : Component, new()
         {
             var c = (T)Attach(new T());
-            Engine.Wake(this);
+            Engine.Wake();
             return c;
         }
 
