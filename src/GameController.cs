@@ -121,7 +121,8 @@ public class GameController : MonoBehaviour,OvertakeListener
 
     void Update()
     {
-        if (Input.GetKeyDown(KeyCode.Escape))
+        // The back key pauses only a running game: not while loading, on a panel or after a crash.
+        if (Input.GetKeyDown(KeyCode.Escape) && Time.timeScale > 0 && this.playerVehicleController.state == PlayerVehicleController.State.RESUMED)
         {
             this.OnPauseClicked();
             return;

@@ -217,8 +217,8 @@ public class PlayerCarController : PlayerVehicleController
     // keyboard control
     private void DetectKeyboardInput()
     {
-        // Up takes priority: holding both Up and Down only applies throttle, and releasing Up
-        // alone leaves brake as it was.
+        // Up takes priority: holding both Up and Down only applies throttle. Down alone brakes and
+        // clears throttle; with neither held, both are cleared.
         if (Input.GetKey(KeyCode.UpArrow))		
             UserInput.throttle = true;
         else if (Input.GetKey(KeyCode.DownArrow))

@@ -291,9 +291,13 @@ public class GameTests
     }
 
     [Fact]
-    public void PauseAndResume_ByEscapeAndButtons()
+    public void PauseAndResume_ByEscapeAndButtons_EscapeOnlyWhileRunning()
     {
-        var game = Run(music: true);
+        var game = Load(music: true);
+        Frames(1);
+        Hold(1, KeyCode.Escape);
+        Assert.False(game.gamePausedPanel.activeSelf);
+        game.OnGameStart();
         var music = MusicPlayer.Instance.audioSource;
         Frames(10);
         Hold(1, KeyCode.Escape);
@@ -315,6 +319,15 @@ public class GameTests
         game.OnPauseClicked();
         Assert.True(game.gamePausedPanel.activeSelf);
         Assert.False(music.isPlaying);
+
+        game.OnResumeClicked();
+        Obstacle("road_cone", 0, game.playerVehicleController.transform.position.z + 3);
+        Frames(20);
+        Hold(1, KeyCode.Escape);
+        Frames(60);
+        Hold(1, KeyCode.Escape);
+        Assert.False(game.gamePausedPanel.activeSelf);
+        Assert.True(game.gameFinishedPanel.activeSelf);
     }
 
     [Fact]
