@@ -230,12 +230,14 @@ public class PlayerCarController : PlayerVehicleController
         {
             UserInput.throttle = false;
             UserInput.brake = false;
-        }        if (Input.GetKey(KeyCode.RightArrow)) 
+        }
+        if (Input.GetKey(KeyCode.RightArrow)) 
         {
             UserInput.right = true;
         } else {
             UserInput.right = false;
-        }        if (Input.GetKey(KeyCode.LeftArrow))
+        }
+        if (Input.GetKey(KeyCode.LeftArrow))
         {
             UserInput.left = true;
         } else {
