@@ -112,7 +112,7 @@ public class CollisionDetector : MonoBehaviour
     void CheckCollisionRight()
     {
         // Right edge: runs from the front right corner toward -z along the full length.
-        this.ray = new Ray(this.frontRight.position, Vector3.back * 1);
+        this.ray = new Ray(this.frontRight.position, Vector3.back);
         Debug.DrawRay(this.frontRight.position, Vector3.back * this.rayLengthZ, Color.red);
         if (Physics.Raycast(this.ray, out this.HitInfo, this.rayLengthZ))
         {

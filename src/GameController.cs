@@ -65,7 +65,7 @@ public class GameController : MonoBehaviour,OvertakeListener
         // The music player lives across scenes, so a new one is created only when none exists yet.
         if (MusicPlayer.Instance == null)
         {
-            var go = GameObject.Instantiate(this.gameMusicPrefab);
+            GameObject.Instantiate(this.gameMusicPrefab);
         }
     }
 
